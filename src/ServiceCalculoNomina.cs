@@ -58,7 +58,7 @@ namespace WcfServiceLaboral
             DocumentoType documento = new DocumentoType("pdf");
             // Only the first worker matching both the company code and the worker code is used; a
             // missing worker throws instead of returning a DocumentoType with Error set.
-            var trabajadorEnt = RepositoryFactory.GetAll<Ralrolio.Evolution.Laboral.Domain.Entities.Trabajadores.Trabajador>().FirstOrDefault(x => x.Empresa.EmpresaLaboral.Empresa.Codigo == empresa.Codigo && x.CodigoTrabajador == trabajador.Codigo);
+            var trabajadorEnt = RepositoryFactory.GetAll<Ralrolio.Evolution.Laboral.Domain.Entities.Trabajadores.Trabajador>().FirstOrDefault(x => x.Empresa.Empresa.Codigo == empresa.Codigo && x.CodigoTrabajador == trabajador.Codigo);
             if (trabajadorEnt != null)
             {
                 //crear nomina
@@ -99,7 +99,7 @@ namespace WcfServiceLaboral
         public DocumentoType GetNomina(EmpresaType empresa, TrabajadorType trabajador, DateTime fechaInicio, DateTime fechaFin)
         {
             DocumentoType documento = new DocumentoType("pdf");
-            var trabajadorEnt = RepositoryFactory.GetAll<Ralrolio.Evolution.Laboral.Domain.Entities.Trabajadores.Trabajador>().FirstOrDefault(x => x.Empresa.EmpresaLaboral.Empresa.Codigo == empresa.Codigo && x.CodigoTrabajador == trabajador.Codigo);
+            var trabajadorEnt = RepositoryFactory.GetAll<Ralrolio.Evolution.Laboral.Domain.Entities.Trabajadores.Trabajador>().FirstOrDefault(x => x.Empresa.Empresa.Codigo == empresa.Codigo && x.CodigoTrabajador == trabajador.Codigo);
             if (trabajadorEnt != null)
             {
                 try

@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Ralrolio.Core.Application.Interfaces.Mappers;
+using Ralrolio.Core.Infraestructure.CrossCutting.Adapter;
+using Ralrolio.Core.Infraestructure.CrossCutting.Configuration;
+using Ralrolio.Core.Infraestructure.CrossCutting.Scope;
+using Ralrolio.Core.Infraestructure.CrossCutting.Unity;
+using Ralrolio.Evolution.Services.ServiceHostFactory;
+using SoapCore;
+using Stubs.Database;
+using Unity;
+
+namespace WcfServiceLaboral
+{
+    /// <summary>
+    /// The host: registers the product's services in the container and serves the three
+    /// contracts over SOAP (DataContractSerializer).
+    /// </summary>
+    public class Program
+    {
+        public static void Main(string[] args)
+        {
+            CreateApp(args).Run();
+        }
+
+        public static WebApplication CreateApp(string[] args)
+        {
+            var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
+            ConfigureContainer(builder.Configuration);
+
+            builder.Services.AddSoapCore();
+            builder.Services.AddTransient<ServiceTrabajador>();
+            builder.Services.AddTransient<ServiceProcesos>();
+            builder.Services.AddTransient<ServiceCalculoNomina>();
+
+            var app = builder.Build();
+            app.UseRouting();
+            app.UseEndpoints(endpoints =>
+            {
+                endpoints.UseSoapEndpoint<ServiceTrabajador>("/ServiceTrabajador.svc", new SoapEncoderOptions(), SoapSerializer.DataContractSerializer);
+                endpoints.UseSoapEndpoint<ServiceProcesos>("/ServiceProcesos.svc", new SoapEncoderOptions(), SoapSerializer.DataContractSerializer);
+                endpoints.UseSoapEndpoint<ServiceCalculoNomina>("/ServiceCalculoNomina.svc", new SoapEncoderOptions(), SoapSerializer.DataContractSerializer);
+            });
+            return app;
+        }
+
+        /// <summary>The settings and the container's registrations, with the store loaded from the seed data.</summary>
+        public static void ConfigureContainer(IConfiguration configuration)
+        {
+            ConfigManager.Configuration = configuration;
+            var store = InMemoryRepositoryFactory.Load(Path.Combine(AppContext.BaseDirectory, configuration["SeedData"]));
+            ContainerBootstrapper.Configure(container =>
+            {
+                container.RegisterInstance<IRepositoryFactory>(store);
+                container.RegisterInstance<ITypeAdapter>(new MapsterTypeAdapter(DataContractMappings.Create()));
+            });
+        }
+    }
+}
