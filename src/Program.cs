@@ -8,6 +8,10 @@ using Ralrolio.Core.Infraestructure.CrossCutting.Adapter;
 using Ralrolio.Core.Infraestructure.CrossCutting.Configuration;
 using Ralrolio.Core.Infraestructure.CrossCutting.Scope;
 using Ralrolio.Core.Infraestructure.CrossCutting.Unity;
+using Ralrolio.Evolution.Laboral.Application.Services.Empresas;
+using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.Empresas;
+using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.Trabajadores;
+using Ralrolio.Evolution.Laboral.Application.Services.Trabajadores;
 using Ralrolio.Evolution.Services.ServiceHostFactory;
 using SoapCore;
 using Stubs.Database;
@@ -56,6 +60,8 @@ namespace WcfServiceLaboral
             {
                 container.RegisterInstance<IRepositoryFactory>(store);
                 container.RegisterInstance<ITypeAdapter>(new MapsterTypeAdapter(DataContractMappings.Create()));
+                container.RegisterType<ITrabajadorService, TrabajadorService>();
+                container.RegisterType<IConvenioService, ConvenioService>();
             });
         }
     }

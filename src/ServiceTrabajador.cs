@@ -859,11 +859,10 @@ namespace WcfServiceLaboral
 			datosContrato.HorasDePresenciaViernes = datosContratoType.HorasDePresenciaViernes;
 			datosContrato.HorasDePresenciaSabado = datosContratoType.HorasDePresenciaSabado;
 			datosContrato.HorasDePresenciaDomingo = datosContratoType.HorasDePresenciaDomingo;
-			datosContrato.HorasTrabajoSemana = datosContratoType.HorasTrabajoSemana;
-            // Total hours come from the weekly figure sent by the caller, not from a sum of the
-            // per-day hours set above. A caller that fills only the daily fields fails the check
-            // on the next line.
-            datosContrato.TotalHoras = datosContratoType.HorasTrabajoSemana;
+			datosContrato.HorasTrabajoSemana = datosContratoType.HorasTrabajoSemana ?? new[] { datosContrato.HorasDePresenciaLunes, datosContrato.HorasDePresenciaMartes, datosContrato.HorasDePresenciaMiercoles, datosContrato.HorasDePresenciaJueves, datosContrato.HorasDePresenciaViernes, datosContrato.HorasDePresenciaSabado, datosContrato.HorasDePresenciaDomingo }.Sum();
+            // Total hours are the weekly figure sent by the caller or, when it sends none, the sum
+            // of the per-day hours set above. With neither, the check on the next line fails.
+            datosContrato.TotalHoras = datosContrato.HorasTrabajoSemana;
 			if (datosContrato.TotalHoras == null || datosContrato.TotalHoras == 0) { throw new Exception("Es obligatorio informar las horas de presencia al menos un día de la semana"); }
             // A calendar for the year of the start date must exist on the workplace. A contract
             // starting in a year with no calendar is rejected here, before any hours are derived.

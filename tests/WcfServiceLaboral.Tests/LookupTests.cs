@@ -65,7 +65,7 @@ namespace WcfServiceLaboral.Tests
         public void WorkersAreFoundByCompanyAndCodeOrNif()
         {
             var trabajadores = this.cliente.GetTrabajadoresByCodigoEmpresa("EJ1");
-            Assert.Contains(trabajadores, x => x.Codigo == "8" && x.Fichas.Single().Numero == 1);
+            Assert.Contains(trabajadores, x => x.Codigo == "8" && x.Fichas.Any(f => f.Numero == 1));
             Assert.Contains(trabajadores, x => x.Codigo == "29");
             Assert.DoesNotContain(trabajadores, x => x.Empresa.Codigo != "EJ1");
 

@@ -6,6 +6,7 @@ using Ralrolio.Evolution.Laboral.Domain.Entities.Empresas;
 using Ralrolio.Evolution.Laboral.Domain.Entities.Maestros;
 using Ralrolio.Evolution.Laboral.Domain.Entities.Trabajadores;
 using Ralrolio.Evolution.Laboral.Domain.Entities.Trabajadores.Parametros;
+using Ralrolio.Evolution.Laboral.Domain.Entities.Trabajadores.Variaciones;
 using Ralrolio.Evolution.Services.DataContract;
 
 namespace Ralrolio.Evolution.Services.ServiceHostFactory
@@ -40,7 +41,8 @@ namespace Ralrolio.Evolution.Services.ServiceHostFactory
 
             config.NewConfig<Ficha, FichaType>()
                 .Map(d => d.NoResidente, s => s.DatosIrpf.TrabajadorNoResidente)
-                .Map(d => d.FormasPago, s => s.DatosParametros.FormasPago);
+                .Map(d => d.FormasPago, s => s.DatosParametros.FormasPago)
+                .Map(d => d.PrecioHora, s => s.Variaciones.OfType<VariacionConceptoSalarialTrabajador>().Where(x => x.Clave == ClaveCalculoConceptoSalarial.CalculoDiasHoras).Select(x => (decimal?)x.Importe).LastOrDefault());
 
             config.NewConfig<DatosIdentificacion, DatosIdentificacionType>()
                 .Map(d => d.TipoSexo, s => s.Sexo);
