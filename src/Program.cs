@@ -10,11 +10,13 @@ using Ralrolio.Core.Infraestructure.CrossCutting.Scope;
 using Ralrolio.Core.Infraestructure.CrossCutting.Unity;
 using Ralrolio.Evolution.Laboral.Application.Services.Empresas;
 using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.Empresas;
+using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.Nominas;
 using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.Trabajadores;
 using Ralrolio.Evolution.Laboral.Application.Services.Trabajadores;
 using Ralrolio.Evolution.Services.ServiceHostFactory;
 using SoapCore;
 using Stubs.Database;
+using Stubs.Nominas;
 using Unity;
 
 namespace WcfServiceLaboral
@@ -62,6 +64,7 @@ namespace WcfServiceLaboral
                 container.RegisterInstance<ITypeAdapter>(new MapsterTypeAdapter(DataContractMappings.Create()));
                 container.RegisterType<ITrabajadorService, TrabajadorService>();
                 container.RegisterType<IConvenioService, ConvenioService>();
+                container.RegisterType<INominasService, NominasService>();
             });
         }
     }

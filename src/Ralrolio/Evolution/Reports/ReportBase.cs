@@ -38,8 +38,9 @@ namespace Ralrolio.Evolution.Reports
         {
             using (var document = new PdfDocument())
             {
-                var fuenteTitulo = new XFont("DejaVu Sans", 13, XFontStyle.Bold);
-                var fuente = new XFont("DejaVu Sans", 9);
+                var opciones = new XPdfFontOptions(PdfFontEncoding.WinAnsi);
+                var fuenteTitulo = new XFont("DejaVu Sans", 13, XFontStyle.Bold, opciones);
+                var fuente = new XFont("DejaVu Sans", 9, XFontStyle.Regular, opciones);
                 foreach (var page in this.Pages)
                 {
                     var pdfPage = document.AddPage();

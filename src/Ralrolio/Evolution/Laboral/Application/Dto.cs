@@ -15,6 +15,8 @@ namespace Ralrolio.Evolution.Application.Dto.Bancos
 
 namespace Ralrolio.Evolution.Laboral.Application.Dto.Nominas
 {
+    using Ralrolio.Evolution.Laboral.Domain.Entities.Nominas;
+
     /// <summary>A calculated payslip as the payroll engine hands it back.</summary>
     public class NominaDto
     {
@@ -28,6 +30,16 @@ namespace Ralrolio.Evolution.Laboral.Application.Dto.Nominas
         public string CodigoTrabajador { get; set; }
         public int NumeroFicha { get; set; }
         public string NifNieTrabajador { get; set; }
+        public string NombreEmpresa { get; set; }
+        public string NombreCentroTrabajo { get; set; }
+        public string NombreTrabajador { get; set; }
+        public DateTime? FechaBajaContrato { get; set; }
+        public decimal Dias { get; set; }
+        public List<LineaNomina> Lineas { get; set; } = new List<LineaNomina>();
+        public decimal TotalDevengado { get; set; }
+        public decimal TotalDeducciones { get; set; }
+        public decimal LiquidoPercibir { get; set; }
+        public List<ReciboNomina> Recibos { get; set; } = new List<ReciboNomina>();
     }
 }
 

@@ -15,6 +15,12 @@ namespace Ralrolio.Evolution.Laboral.Domain.Entities.Nominas
         public string NombreEmpresa { get; set; }
         public DateTime FechaInicio { get; set; }
         public DateTime FechaFin { get; set; }
+        public decimal Dias { get; set; }
+        public List<LineaNomina> Lineas { get; set; } = new List<LineaNomina>();
+        public decimal TotalDevengado { get; set; }
+        public decimal SeguridadSocial { get; set; }
+        public decimal Irpf { get; set; }
+        public decimal TotalDeducciones { get; set; }
         public decimal LiquidoPercibir { get; set; }
         public IList<ReciboPagaExtra> RecibosPagaExtra { get; set; } = new List<ReciboPagaExtra>();
         public ReciboFiniquito ReciboFiniquito { get; set; }
@@ -25,13 +31,28 @@ namespace Ralrolio.Evolution.Laboral.Domain.Entities.Nominas
         }
     }
 
-    public class ReciboPagaExtra
+    /// <summary>A line of the payslip: an accrual (devengo) or a deduction, with its amount.</summary>
+    public class LineaNomina
     {
+        public string Descripcion { get; set; }
+        public decimal Importe { get; set; }
+        public bool EsDeduccion { get; set; }
+    }
+
+    /// <summary>A receipt paid beside the payslip (an extra pay or the settlement).</summary>
+    public class ReciboNomina
+    {
+        public string Descripcion { get; set; }
+        public decimal TotalDevengado { get; set; }
+        public decimal Irpf { get; set; }
         public decimal LiquidoPercibir { get; set; }
     }
 
-    public class ReciboFiniquito
+    public class ReciboPagaExtra : ReciboNomina
     {
-        public decimal LiquidoPercibir { get; set; }
+    }
+
+    public class ReciboFiniquito : ReciboNomina
+    {
     }
 }
