@@ -8,10 +8,16 @@ using Ralrolio.Core.Infraestructure.CrossCutting.Adapter;
 using Ralrolio.Core.Infraestructure.CrossCutting.Configuration;
 using Ralrolio.Core.Infraestructure.CrossCutting.Scope;
 using Ralrolio.Core.Infraestructure.CrossCutting.Unity;
+using Ralrolio.Evolution.Laboral.Application.Services.Certificados;
+using Ralrolio.Evolution.Laboral.Application.Services.Contratos;
 using Ralrolio.Evolution.Laboral.Application.Services.Empresas;
+using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.Certificados;
+using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.Contratos;
 using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.Empresas;
 using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.Nominas;
+using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.NetContrata;
 using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.Trabajadores;
+using Ralrolio.Evolution.Laboral.Application.Services.NetContrata;
 using Ralrolio.Evolution.Laboral.Application.Services.Trabajadores;
 using Ralrolio.Evolution.Services.ServiceHostFactory;
 using SoapCore;
@@ -65,6 +71,10 @@ namespace WcfServiceLaboral
                 container.RegisterType<ITrabajadorService, TrabajadorService>();
                 container.RegisterType<IConvenioService, ConvenioService>();
                 container.RegisterType<INominasService, NominasService>();
+                container.RegisterType<INetContrataService, NetContrataService>();
+                container.RegisterType<IContratoTrabajoService, ContratoTrabajoService>();
+                container.RegisterType<IMovimientoAfiliacionService, MovimientoAfiliacionService>();
+                container.RegisterType<ICertificadoEmpresaService, CertificadoEmpresaService>();
             });
         }
     }

@@ -984,6 +984,7 @@ namespace WcfServiceLaboral
             var datosCertificadoEmpresa = new CertificadoEmpresaDto().WithDiasCertificado(TipoModeloCertificadoEmpresaEnum.A30Bonificados);
             datosCertificadoEmpresa.PeridoViewModel = fichaEntity.DatosContrato.FechaBaja;
             datosCertificadoEmpresa.CalculoBases = TipoCalculoBasesCertificadoEmpresaEnum.SinSumasFijas;
+            datosCertificadoEmpresa.Trabajador = new TrabajadorCertificadoEmpresaDto { NIF = this.RepositoryFactory.GetAll<Trabajador>().First(x => x.Fichas.Contains(fichaEntity)).NifCif };
 
             return datosCertificadoEmpresa;
         }

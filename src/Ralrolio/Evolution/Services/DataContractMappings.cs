@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mapster;
+using Ralrolio.Evolution.Laboral.Application.Dto.Trabajadores;
 using Ralrolio.Evolution.Laboral.Domain.Entities.Empresas;
 using Ralrolio.Evolution.Laboral.Domain.Entities.Maestros;
 using Ralrolio.Evolution.Laboral.Domain.Entities.Trabajadores;
@@ -12,8 +13,8 @@ using Ralrolio.Evolution.Services.DataContract;
 namespace Ralrolio.Evolution.Services.ServiceHostFactory
 {
     /// <summary>
-    /// How the entities are projected to the data contract types; members of the same name are
-    /// mapped as they are.
+    /// How the entities are projected to the data contract types and the DTOs; members of the
+    /// same name are mapped as they are.
     /// </summary>
     public static class DataContractMappings
     {
@@ -57,6 +58,11 @@ namespace Ralrolio.Evolution.Services.ServiceHostFactory
 
             config.NewConfig<DatosCCCPago, CuentaBancoTrabajadorType>()
                 .Map(d => d.CodigoCuenta, s => s.CodigoIban);
+
+            config.NewConfig<Ficha, FichaDto>()
+                .Map(d => d.FechaAlta, s => s.DatosContrato.FechaAlta)
+                .Map(d => d.FechaBaja, s => s.DatosContrato.FechaBaja)
+                .Map(d => d.NumeroRegistroContrato, s => s.DatosContrato.DatosContratoAfiliacion.NumeroRegistroContrato);
 
             return config;
         }

@@ -58,6 +58,9 @@ namespace Ralrolio.Evolution.Laboral.Application.Dto.Trabajadores
     {
         public int Id { get; set; }
         public int Numero { get; set; }
+        public DateTime? FechaAlta { get; set; }
+        public DateTime? FechaBaja { get; set; }
+        public string NumeroRegistroContrato { get; set; }
     }
 }
 
@@ -118,9 +121,12 @@ namespace Ralrolio.Evolution.Laboral.Application.Dto.Certificados
         public TipoCalculoBasesCertificadoEmpresaEnum CalculoBases { get; set; }
         public TrabajadorCertificadoEmpresaDto Trabajador { get; set; }
 
+        /// <summary>The model of the certificate and the days it certifies: the last 180 of contributions.</summary>
         public CertificadoEmpresaDto WithDiasCertificado(TipoModeloCertificadoEmpresaEnum modelo)
         {
-            throw new NotImplementedException();
+            this.Modelo = modelo;
+            this.DiasCertificado = 180;
+            return this;
         }
     }
 
@@ -136,6 +142,19 @@ namespace Ralrolio.Evolution.Laboral.Application.Dto.Contratos
     public class ContratoTrabajoDto
     {
         public int CodigoContrato { get; set; }
+        public ModalidadContratoEnum Modalidad { get; set; }
+        public string CifEmpresa { get; set; }
+        public string NombreEmpresa { get; set; }
+        public string CodigoCuentaCotizacion { get; set; }
+        public string NifTrabajador { get; set; }
+        public string NombreTrabajador { get; set; }
+        public string NafTrabajador { get; set; }
+        public int NumeroFicha { get; set; }
+        public DateTime FechaInicio { get; set; }
+        public DateTime? FechaFin { get; set; }
+        public decimal? HorasSemana { get; set; }
+        public decimal? CoeficienteTiempoParcial { get; set; }
+        public string CodigoCNO { get; set; }
         public string DomicilioSocialEmpresa { get; set; }
         public TipoFirmaCopiaBasicaEnum FirmaCopiaBasica { get; set; }
         public string TextoCopiaBasica { get; set; }
@@ -144,17 +163,22 @@ namespace Ralrolio.Evolution.Laboral.Application.Dto.Contratos
 
 namespace Ralrolio.Evolution.Laboral.Application.Dto.Trabajadores.Movimientos
 {
-    public enum TipoMovimientoAfiliacionEnum
-    {
-        Alta,
-        Baja,
-        VariacionDatos
-    }
+    using Ralrolio.Evolution.Laboral.Domain.Entities.Trabajadores;
 
     /// <summary>An affiliation movement (alta, baja or variation) sent to Sistema RED.</summary>
     public class MovimientoAfiliacionDto
     {
         public TipoMovimientoAfiliacionEnum Tipo { get; set; }
+        public string NAF { get; set; }
+        public string NifTrabajador { get; set; }
+        public string NombreTrabajador { get; set; }
+        public string CodigoCuentaCotizacion { get; set; }
+        public DateTime? FechaAlta { get; set; }
+        public DateTime? FechaBaja { get; set; }
+        public int? GrupoTarifa { get; set; }
+        public int? CodigoContrato { get; set; }
+        public decimal? CoeficienteTiempoParcial { get; set; }
+        public decimal? DiasVacacionesNoDisfrutadas { get; set; }
     }
 }
 
@@ -175,7 +199,9 @@ namespace Ralrolio.Evolution.Laboral.Domain.Enums.Contratos
 {
     public enum ModalidadContratoEnum
     {
+        [System.ComponentModel.Description("Indefinido")]
         Indefinido,
+        [System.ComponentModel.Description("Duración determinada")]
         Temporal
     }
 

@@ -60,6 +60,23 @@ namespace Ralrolio.Evolution.Laboral.Domain.Entities.Trabajadores
         }
     }
 
+    public enum TipoMovimientoAfiliacionEnum
+    {
+        Alta,
+        Baja,
+        VariacionDatos
+    }
+
+    /// <summary>An affiliation movement of a fiche as it was sent to Sistema RED.</summary>
+    public class MovimientoAfiliacion : Entity
+    {
+        public Ficha Ficha { get; set; }
+        public TipoMovimientoAfiliacionEnum Tipo { get; set; }
+        public DateTime? FechaAlta { get; set; }
+        public DateTime? FechaBaja { get; set; }
+        public decimal? DiasVacacionesNoDisfrutadas { get; set; }
+    }
+
     public enum RazonDuplicacionEnum
     {
         Ninguna
