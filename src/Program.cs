@@ -14,9 +14,11 @@ using Ralrolio.Evolution.Laboral.Application.Services.Empresas;
 using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.Certificados;
 using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.Contratos;
 using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.Empresas;
+using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.Listados;
 using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.Nominas;
 using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.NetContrata;
 using Ralrolio.Evolution.Laboral.Application.Services.Interfaces.Trabajadores;
+using Ralrolio.Evolution.Laboral.Application.Services.Listados;
 using Ralrolio.Evolution.Laboral.Application.Services.NetContrata;
 using Ralrolio.Evolution.Laboral.Application.Services.Trabajadores;
 using Ralrolio.Evolution.Services.ServiceHostFactory;
@@ -75,6 +77,8 @@ namespace WcfServiceLaboral
                 container.RegisterType<IContratoTrabajoService, ContratoTrabajoService>();
                 container.RegisterType<IMovimientoAfiliacionService, MovimientoAfiliacionService>();
                 container.RegisterType<ICertificadoEmpresaService, CertificadoEmpresaService>();
+                container.RegisterType<IDeclaracionService, DeclaracionService>();
+                container.RegisterType<IListadoService, ListadoService>();
             });
         }
     }

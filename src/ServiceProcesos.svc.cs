@@ -804,7 +804,7 @@ namespace WcfServiceLaboral
             result.IdFichaReferida = nomina.Ficha.Id;
             result.BIC = datosBanco.CodigoSwift;
             result.IBAN = datosBanco.CodigoIban;
-            result.CuentaPagoCentro = datosBanco.ProjectedAs<CuentaBancoDto>();
+            result.CuentaPagoCentro = nomina.Ficha.DatosParametros.FormasPago.CuentaPagoCentro.ProjectedAs<CuentaBancoDto>();
             result.Importe = importe;
             return result;
         }
@@ -908,6 +908,34 @@ namespace WcfServiceLaboral
         public DocumentoType GetListadoRetenciones(EmpresaType empresa)
         {
             var result = new DocumentoType(FileType.pdf.ToString());
+
+            try
+            {
+                // Percepciones y retenciones de IRPF de cada trabajador en las nóminas de la empresa
+                var data = this.RepositoryFactory.GetAll<Nomina>().Where(x => x.Empresa.Codigo == empresa.Codigo).ToList()
+                    .GroupBy(x => x.Trabajador)
+                    .Select(x => string.Format("{0} {1} ({2}): percepciones {3:0.00}, retenciones IRPF {4:0.00}", x.Key.CodigoTrabajador, x.Key.NombreCompleto, x.Key.NifCif, x.Sum(n => n.TotalPercepciones), x.Sum(n => n.TotalRetencionesIrpf)))
+                    .ToList();
+
+                var variables = new Dictionary<string, object>();
+                variables.Add("Titulo", "Listado de Retenciones");
+
+                ReportBase report = this.CreateReport("ListadoRetenciones", variables, data);
+                string fichero = empresa.NifCif + "_" + empresa.Codigo + "_Retenciones.pdf";
+                string reportFilePath = Path.Combine(Path.GetTempPath(), fichero);
+                this.ExportPDF(report, reportFilePath);
+                result.Data = File.ReadAllBytes(reportFilePath);
+
+                if (File.Exists(reportFilePath))
+                {
+                    File.Delete(reportFilePath);
+                }
+            }
+            catch (Exception ex)
+            {
+                result.Error = ex.Message;
+            }
+
             return result;
         }
         #endregion

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Mapster;
+using Ralrolio.Evolution.Application.Dto.Bancos;
 using Ralrolio.Evolution.Laboral.Application.Dto.Trabajadores;
 using Ralrolio.Evolution.Laboral.Domain.Entities.Empresas;
 using Ralrolio.Evolution.Laboral.Domain.Entities.Maestros;
@@ -63,6 +64,9 @@ namespace Ralrolio.Evolution.Services.ServiceHostFactory
                 .Map(d => d.FechaAlta, s => s.DatosContrato.FechaAlta)
                 .Map(d => d.FechaBaja, s => s.DatosContrato.FechaBaja)
                 .Map(d => d.NumeroRegistroContrato, s => s.DatosContrato.DatosContratoAfiliacion.NumeroRegistroContrato);
+
+            config.NewConfig<CuentaBancoCentro, CuentaBancoDto>()
+                .Map(d => d.CodigoIban, s => s.IBAN);
 
             return config;
         }

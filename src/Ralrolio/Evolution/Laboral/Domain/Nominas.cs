@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Ralrolio.Core.Domain.Entities;
 using Ralrolio.Evolution.Domain.Entities.Empresas;
 using Ralrolio.Evolution.Laboral.Domain.Entities.Trabajadores;
@@ -28,6 +29,18 @@ namespace Ralrolio.Evolution.Laboral.Domain.Entities.Nominas
         public bool HasReciboFiniquito
         {
             get { return this.ReciboFiniquito != null; }
+        }
+
+        /// <summary>What the worker earns with this payslip: its gross and that of its receipts.</summary>
+        public decimal TotalPercepciones
+        {
+            get { return this.TotalDevengado + this.RecibosPagaExtra.Sum(x => x.TotalDevengado) + (this.HasReciboFiniquito ? this.ReciboFiniquito.TotalDevengado : 0); }
+        }
+
+        /// <summary>The IRPF withheld from this payslip and its receipts.</summary>
+        public decimal TotalRetencionesIrpf
+        {
+            get { return this.Irpf + this.RecibosPagaExtra.Sum(x => x.Irpf) + (this.HasReciboFiniquito ? this.ReciboFiniquito.Irpf : 0); }
         }
     }
 
