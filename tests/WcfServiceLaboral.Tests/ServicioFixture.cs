@@ -38,6 +38,7 @@ namespace WcfServiceLaboral.Tests
             }
 
             this.pasarela = Process.Start(new ProcessStartInfo("dotnet", "run --no-build --project stubs/NetContrata -- --urls " + pasarelaUrl) { WorkingDirectory = raiz, RedirectStandardOutput = true });
+            this.pasarela.BeginOutputReadLine();
             var http = new HttpClient();
             for (int intento = 0; intento < 120 && !http.GetAsync(pasarelaUrl).ContinueWith(x => x.Status == TaskStatus.RanToCompletion).Result; intento++)
             {
