@@ -55,6 +55,8 @@ namespace Stubs.Nominas
                 return null;
             }
 
+            var diasTrabajados = Enumerable.Range(0, (hasta - desde).Days + 1).Select(x => desde.AddDays(x)).ToList();
+
             var nomina = this.repositoryFactory.GetAll<Nomina>().FirstOrDefault(x => x.Ficha == ficha && x.FechaInicio == fechaInicio && x.FechaFin == fechaFin) ?? new Nomina();
             nomina.Trabajador = trabajador;
             nomina.Ficha = ficha;
@@ -62,7 +64,7 @@ namespace Stubs.Nominas
             nomina.NombreEmpresa = trabajador.Empresa.Empresa.Nombre;
             nomina.FechaInicio = fechaInicio;
             nomina.FechaFin = fechaFin;
-            nomina.Dias = Math.Min((hasta - desde).Days + 1, 30);
+            nomina.Dias = Math.Min(diasTrabajados.Count, 30);
             nomina.Lineas = new List<LineaNomina>();
             nomina.RecibosPagaExtra = new List<ReciboPagaExtra>();
             nomina.ReciboFiniquito = null;
@@ -76,8 +78,7 @@ namespace Stubs.Nominas
             var variaciones = ficha.Variaciones.OfType<VariacionConceptoSalarialTrabajador>().Where(x => x.Clave == ClaveCalculoConceptoSalarial.CalculoDiasHoras).ToList();
             foreach (var variacion in variaciones)
             {
-                var horas = Enumerable.Range(0, (hasta - desde).Days + 1).Select(x => desde.AddDays(x))
-                    .Where(x => x.Year == variacion.Anyo && x.Month == variacion.Mes).Sum(x => HorasDePresencia(contrato, x));
+                var horas = diasTrabajados.Where(x => x.Year == variacion.Anyo && x.Month == variacion.Mes).Sum(x => HorasDePresencia(contrato, x));
                 if (horas > 0)
                 {
                     Devengo(nomina, string.Format("{0} ({1:0.##} h x {2:0.00})", variacion.Concepto == null ? "PRECIO HORA" : variacion.Concepto.Descripcion, horas, variacion.Importe), horas * variacion.Importe);
@@ -96,7 +97,7 @@ namespace Stubs.Nominas
 
             if (calcularPagasExtra)
             {
-                foreach (var paga in ficha.DatosConceptosSalariales.PagasExtraTrabajador.Where(x => Enumerable.Range(0, (hasta - desde).Days + 1).Any(d => desde.AddDays(d).Month == x.MesDevengo)))
+                foreach (var paga in ficha.DatosConceptosSalariales.PagasExtraTrabajador.Where(x => diasTrabajados.Any(d => d.Month == x.MesDevengo)))
                 {
                     var importe = paga.Importe * (ficha.DatosConceptosSalariales.PorcentajeReduccionSalarios ?? 100) / 100;
                     nomina.RecibosPagaExtra.Add(Recibo<ReciboPagaExtra>(paga.Descripcion, importe, porcentajeIrpf));

@@ -11,11 +11,6 @@ namespace Ralrolio.Core.Infraestructure.CrossCutting.Unity
     {
         private static IUnityContainer container = new UnityContainer();
 
-        public static IUnityContainer Container
-        {
-            get { return container; }
-        }
-
         public static void Configure(Action<IUnityContainer> registrations)
         {
             var nuevo = new UnityContainer();

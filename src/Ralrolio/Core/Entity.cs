@@ -6,10 +6,5 @@ namespace Ralrolio.Core.Domain.Entities
     public abstract class Entity
     {
         public int Id { get; set; }
-
-        public bool IsTransient()
-        {
-            return this.Id == 0;
-        }
     }
 }

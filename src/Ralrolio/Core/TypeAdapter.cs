@@ -27,7 +27,7 @@ namespace Ralrolio.Core.Application.Dto
         public static List<TProjection> ProjectedAsCollection<TSource, TProjection>(this IEnumerable<TSource> items, ITypeAdapter adapter = null)
         {
             var typeAdapter = adapter ?? ContainerBootstrapper.Resolve<ITypeAdapter>();
-            return items.ToList().Select(x => typeAdapter.Adapt<TProjection>(x)).ToList();
+            return items.Select(x => typeAdapter.Adapt<TProjection>(x)).ToList();
         }
     }
 }
