@@ -156,7 +156,6 @@ namespace Stubs.Nominas
             var ficha = nomina.Ficha;
             var dto = new NominaDto
             {
-                Id = nomina.Id,
                 IdFicha = ficha.Id,
                 FechaInicio = nomina.FechaInicio,
                 FechaFin = nomina.FechaFin,

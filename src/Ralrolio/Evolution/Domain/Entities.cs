@@ -24,7 +24,6 @@ namespace Ralrolio.Evolution.Domain.Entities.Maestros
     public class TipoVia : Entity
     {
         public string Codigo { get; set; }
-        public string Descripcion { get; set; }
     }
 
     public enum TipoDocumentoNifEnum
@@ -37,7 +36,6 @@ namespace Ralrolio.Evolution.Domain.Entities.Maestros
     public class TipoDocumentoNif : Entity
     {
         public TipoDocumentoNifEnum Value { get; set; }
-        public string Descripcion { get; set; }
     }
 }
 
@@ -62,7 +60,6 @@ namespace Ralrolio.Evolution.Domain.Entities.Bancos
     public class Banco : Entity
     {
         public string Codigo { get; set; }
-        public string Nombre { get; set; }
         public string SWIFTBIC { get; set; }
     }
 }

@@ -20,7 +20,6 @@ namespace Ralrolio.Evolution.Laboral.Application.Dto.Nominas
     /// <summary>A calculated payslip as the payroll engine hands it back.</summary>
     public class NominaDto
     {
-        public int Id { get; set; }
         public int IdFicha { get; set; }
         public DateTime FechaInicio { get; set; }
         public DateTime FechaFin { get; set; }

@@ -69,7 +69,6 @@ namespace Ralrolio.Evolution.Laboral.Domain.Entities.Empresas.Convenios
     {
         public string Codigo { get; set; }
         public string Anyo { get; set; }
-        public string Descripcion { get; set; }
         public IList<CategoriaConvenio> Categorias { get; set; } = new List<CategoriaConvenio>();
         public IList<ConceptoSalarial> ConceptosSalariales { get; set; } = new List<ConceptoSalarial>();
     }
@@ -78,7 +77,6 @@ namespace Ralrolio.Evolution.Laboral.Domain.Entities.Empresas.Convenios
     {
         public int Codigo { get; set; }
         public int Anyo { get; set; }
-        public string Descripcion { get; set; }
         public PuestoTrabajo PuestoTrabajo { get; set; }
         public Contrato Contrato { get; set; }
         public LimiteGrupoTarifa GrupoTarifa { get; set; }
@@ -86,7 +84,6 @@ namespace Ralrolio.Evolution.Laboral.Domain.Entities.Empresas.Convenios
         public decimal? HorasTrabajo { get; set; }
         public IList<ConceptoSalarialCategoria> ConceptosSalariales { get; set; } = new List<ConceptoSalarialCategoria>();
         public IList<PagaExtraCategoria> PagasExtra { get; set; } = new List<PagaExtraCategoria>();
-        public decimal? PorcentajeAntiguedad { get; set; }
     }
 
     /// <summary>A salary concept of a category with the amount the agreement states.</summary>

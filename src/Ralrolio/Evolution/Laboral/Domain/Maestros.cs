@@ -92,7 +92,6 @@ namespace Ralrolio.Evolution.Laboral.Domain.Entities.Maestros
     public class CondicionCalculo : Entity
     {
         public string Codigo { get; set; }
-        public string Descripcion { get; set; }
     }
 
     public enum TipoCausaBajaCendarEnum
@@ -103,7 +102,6 @@ namespace Ralrolio.Evolution.Laboral.Domain.Entities.Maestros
     public class TipoCausaBajaCendar : Entity
     {
         public TipoCausaBajaCendarEnum Value { get; set; }
-        public string Descripcion { get; set; }
     }
 
     public enum TipoCausaBajaCertEmpresaEnum
@@ -114,6 +112,5 @@ namespace Ralrolio.Evolution.Laboral.Domain.Entities.Maestros
     public class TipoCausaBajaCertEmpresa : Entity
     {
         public TipoCausaBajaCertEmpresaEnum Value { get; set; }
-        public string Descripcion { get; set; }
     }
 }

@@ -248,7 +248,6 @@ namespace Ralrolio.Evolution.Laboral.Domain.Entities.Trabajadores
         public decimal? PorcentajeReduccionSalarios { get; set; }
         public IList<ConceptoSalarialTrabajador> ConceptosSalarialesTrabajador { get; set; } = new List<ConceptoSalarialTrabajador>();
         public IList<PagaExtraTrabajador> PagasExtraTrabajador { get; set; } = new List<PagaExtraTrabajador>();
-        public decimal? PorcentajeAntiguedad { get; set; }
     }
 }
 
@@ -318,14 +317,12 @@ namespace Ralrolio.Evolution.Laboral.Domain.Entities.Trabajadores.Irpf
     public class ClavePercepcionIrpf : Entity
     {
         public string Codigo { get; set; }
-        public string Descripcion { get; set; }
         public bool TrabajadorNoResidente { get; set; }
     }
 
     public class SubClavePercepcionIrpf : Entity
     {
         public string Codigo { get; set; }
-        public string Descripcion { get; set; }
     }
 
     public enum SituacionLaboral

@@ -67,10 +67,9 @@ namespace Ralrolio.Evolution.Laboral.Application.Services.Empresas
             }
         }
 
-        /// <summary>The seniority percentage of the fiche's category.</summary>
+        /// <summary>Nothing to copy: neither the category nor the fiche keeps a seniority percentage.</summary>
         public void CopiarDatosAntiguedadCategoriaConvenio(Ficha ficha)
         {
-            ficha.DatosConceptosSalariales.PorcentajeAntiguedad = ficha.DatosIdentificacion.CategoriaConvenio.PorcentajeAntiguedad;
         }
     }
 }
