@@ -65,6 +65,7 @@ namespace WcfServiceLaboral.Tests
 
             var ficha = Entidad(guardado).Fichas.Single();
             Assert.Equal(new decimal?[] { 600m, 50m }, ficha.DatosConceptosSalariales.ConceptosSalarialesTrabajador.Select(x => x.ImporteReducido));
+            Assert.Equal(3m, ficha.DatosConceptosSalariales.PorcentajeAntiguedad);
             Assert.Equal("CAIXESBBXXX", ficha.DatosParametros.FormasPago.DatosCCCPago.Single().Banco.SWIFTBIC);
             Assert.Equal(Ralrolio.Evolution.Domain.Entities.Maestros.TipoDocumentoNifEnum.NIE, Entidad(guardado).TipoDocumento.Value);
         }

@@ -84,6 +84,7 @@ namespace Ralrolio.Evolution.Laboral.Domain.Entities.Empresas.Convenios
         public decimal? HorasTrabajo { get; set; }
         public IList<ConceptoSalarialCategoria> ConceptosSalariales { get; set; } = new List<ConceptoSalarialCategoria>();
         public IList<PagaExtraCategoria> PagasExtra { get; set; } = new List<PagaExtraCategoria>();
+        public decimal? PorcentajeAntiguedad { get; set; }
     }
 
     /// <summary>A salary concept of a category with the amount the agreement states.</summary>

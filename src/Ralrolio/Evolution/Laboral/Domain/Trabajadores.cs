@@ -248,6 +248,7 @@ namespace Ralrolio.Evolution.Laboral.Domain.Entities.Trabajadores
         public decimal? PorcentajeReduccionSalarios { get; set; }
         public IList<ConceptoSalarialTrabajador> ConceptosSalarialesTrabajador { get; set; } = new List<ConceptoSalarialTrabajador>();
         public IList<PagaExtraTrabajador> PagasExtraTrabajador { get; set; } = new List<PagaExtraTrabajador>();
+        public decimal? PorcentajeAntiguedad { get; set; }
     }
 }
 

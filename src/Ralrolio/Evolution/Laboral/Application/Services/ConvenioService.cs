@@ -67,9 +67,10 @@ namespace Ralrolio.Evolution.Laboral.Application.Services.Empresas
             }
         }
 
-        /// <summary>Nothing to copy: neither the category nor the fiche keeps a seniority percentage.</summary>
+        /// <summary>The seniority percentage of the fiche's category.</summary>
         public void CopiarDatosAntiguedadCategoriaConvenio(Ficha ficha)
         {
+            ficha.DatosConceptosSalariales.PorcentajeAntiguedad = ficha.DatosIdentificacion.CategoriaConvenio.PorcentajeAntiguedad;
         }
     }
 }
