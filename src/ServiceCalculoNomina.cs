@@ -164,7 +164,7 @@ namespace WcfServiceLaboral
 
         /// <summary>
         /// Manual run for one fixed company, worker and day. It writes the PDF to the temp folder
-        /// and deletes it again afterwards.
+        /// and deletes it again afterwards; a calculation that fails throws with its error.
         /// </summary>
         public void PruebaCalculateNomina()
         {
@@ -173,6 +173,10 @@ namespace WcfServiceLaboral
             DateTime hasta = new DateTime(2021, 12, 2);
 
             var doc = this.CalculateNomina(empresaType, new TrabajadorType() { Codigo = "29" }, desde, hasta);
+            if (!string.IsNullOrEmpty(doc.Error))
+            {
+                throw new Exception(doc.Error);
+            }
 
             var savePath = Path.Combine(Path.GetTempPath(), "prueba.pdf");
             File.WriteAllBytes(savePath, doc.Data);
