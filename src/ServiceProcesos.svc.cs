@@ -822,26 +822,26 @@ namespace WcfServiceLaboral
         {
             var result = new DocumentoType(FileType.pdf.ToString());
 
-            int idEmpresa = this.RepositoryFactory.GetAll<Empresa>().FirstOrDefault(x => x.Codigo == empresa.Codigo).Id;
-            var trabajadoresListado = new List<TrabajadorListadoDto>();
-            foreach (var trabajador in trabajadores)
-            {
-                var trabajadorListadoDto = new TrabajadorListadoDto
-                {
-                    Id = trabajador.Id,
-                    CodigoTrabajador = trabajador.Codigo,
-                    NifCif = trabajador.NifCif,
-                    IdFichaReferida = trabajador.Fichas.FirstOrDefault().Id,
-                    NumeroFicha = trabajador.Fichas.FirstOrDefault().Numero,
-                    NombreTrabajador = string.Concat(trabajador.Nombre, " ", trabajador.Apellido, " ", trabajador.SegundoApellido).Trim(),
-                    Nombre = trabajador.Nombre
-                };
-
-                trabajadoresListado.Add(trabajadorListadoDto);
-            }
-
             try
             {
+                int idEmpresa = this.RepositoryFactory.GetAll<Empresa>().FirstOrDefault(x => x.Codigo == empresa.Codigo).Id;
+                var trabajadoresListado = new List<TrabajadorListadoDto>();
+                foreach (var trabajador in trabajadores)
+                {
+                    var trabajadorListadoDto = new TrabajadorListadoDto
+                    {
+                        Id = trabajador.Id,
+                        CodigoTrabajador = trabajador.Codigo,
+                        NifCif = trabajador.NifCif,
+                        IdFichaReferida = trabajador.Fichas.FirstOrDefault().Id,
+                        NumeroFicha = trabajador.Fichas.FirstOrDefault().Numero,
+                        NombreTrabajador = string.Concat(trabajador.Nombre, " ", trabajador.Apellido, " ", trabajador.SegundoApellido).Trim(),
+                        Nombre = trabajador.Nombre
+                    };
+
+                    trabajadoresListado.Add(trabajadorListadoDto);
+                }
+
                 // Cargamos la información de empresa con sus centros de trabajo
                 var centrosListado = new List<CentroListadoDto>();
                 foreach (var centro in empresa.Centros)
