@@ -611,7 +611,7 @@ namespace WcfServiceLaboral
                                 var customText = respuesta.DATOS_TRABAJADOR.GetRegistrosTabla();
                                 if (!string.IsNullOrEmpty(customText))
                                 {
-                                    resultado.Data = Encoding.ASCII.GetBytes(customText);
+                                    resultado.Data = Encoding.UTF8.GetBytes(customText);
                                 }
                             }
                             else
