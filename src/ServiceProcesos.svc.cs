@@ -509,6 +509,11 @@ namespace WcfServiceLaboral
                                 respuesta = (RESPUESTA_CERTIFICA2)this.NetContrataService.Execute(nifCifAsesoria, certificadoDigitalType.Serial, null, null, OpcionesNetContrataEnum.EnviarCertificado, xmlFichero);
                             }
 
+                            if (File.Exists(xmlFichero))
+                            {
+                                File.Delete(xmlFichero);
+                            }
+
                             // Obtenemos el pdf de la respuesta
                             if (respuesta != null && respuesta.OPERACION != null)
                             {
