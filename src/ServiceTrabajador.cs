@@ -1134,11 +1134,11 @@ namespace WcfServiceLaboral
 					var eventual = fichaEntity.DatosParametros.IndicadoresCalculo.CondicionesCalculoTrabajador.FirstOrDefault(x => x.CondicionCalculo.Codigo == "04");
 					// Full time takes precedence: a contract flagged both full time and part time
 					// sets "03" only. A contract with neither flag clears both "03" and "04".
-					if (fichaEntity.DatosContrato.Contrato.TiempCompleto || fichaEntity.DatosContrato.Contrato.TiempoParcial)
+					if (fichaEntity.DatosContrato.Contrato.TiempoCompleto || fichaEntity.DatosContrato.Contrato.TiempoParcial)
 					{
 
 
-						if (fichaEntity.DatosContrato.Contrato.TiempCompleto)
+						if (fichaEntity.DatosContrato.Contrato.TiempoCompleto)
 						{
 							obraServicioDeterminado.IsApplied = true;
 							eventual.IsApplied = null;

@@ -65,7 +65,7 @@ namespace Ralrolio.Evolution.Laboral.Domain.Entities.Maestros
     {
         public int Codigo { get; set; }
         public string Descripcion { get; set; }
-        public bool TiempCompleto { get; set; }
+        public bool TiempoCompleto { get; set; }
         public bool TiempoParcial { get; set; }
     }
 
