@@ -1282,7 +1282,7 @@ namespace WcfServiceLaboral
 			return trabajador;
 		}
 
-        public TrabajadorType PruebaAddContratratacion()
+        public TrabajadorType PruebaAddContratacion()
         {
 			var trabajador = CrearTrabajador();
 

@@ -160,7 +160,7 @@ namespace WcfServiceLaboral.Tests
             Assert.Equal(4m, nuevo.Fichas.Single().DatosContrato.HorasTrabajoSemana);
             Assert.Equal(15m, nuevo.Fichas.Single().PrecioHora);
 
-            var anyadido = servicio.PruebaAddContratratacion();
+            var anyadido = servicio.PruebaAddContratacion();
             Assert.Equal("8", anyadido.Codigo);
             Assert.Contains(anyadido.Fichas, x => x.DatosContrato.FechaAlta == new DateTime(2021, 11, 4));
 
