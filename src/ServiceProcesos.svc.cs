@@ -1015,7 +1015,7 @@ namespace WcfServiceLaboral
         private Ralrolio.Evolution.Laboral.Application.Dto.Certificados.CertificadoEmpresaDto CreateCertificadoEmpresaCese(Ficha fichaEntity)
         {
             var datosCertificadoEmpresa = new CertificadoEmpresaDto().WithDiasCertificado(TipoModeloCertificadoEmpresaEnum.A30Bonificados);
-            datosCertificadoEmpresa.PeridoViewModel = fichaEntity.DatosContrato.FechaBaja;
+            datosCertificadoEmpresa.Periodo = fichaEntity.DatosContrato.FechaBaja;
             datosCertificadoEmpresa.CalculoBases = TipoCalculoBasesCertificadoEmpresaEnum.SinSumasFijas;
             datosCertificadoEmpresa.Trabajador = new TrabajadorCertificadoEmpresaDto { NIF = this.RepositoryFactory.GetAll<Trabajador>().First(x => x.Fichas.Contains(fichaEntity)).NifCif };
 

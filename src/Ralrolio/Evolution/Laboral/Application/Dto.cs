@@ -116,7 +116,7 @@ namespace Ralrolio.Evolution.Laboral.Application.Dto.Certificados
     {
         public TipoModeloCertificadoEmpresaEnum Modelo { get; set; }
         public int DiasCertificado { get; set; }
-        public DateTime? PeridoViewModel { get; set; }
+        public DateTime? Periodo { get; set; }
         public TipoCalculoBasesCertificadoEmpresaEnum CalculoBases { get; set; }
         public TrabajadorCertificadoEmpresaDto Trabajador { get; set; }
 
