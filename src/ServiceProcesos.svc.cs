@@ -189,17 +189,17 @@ namespace WcfServiceLaboral
             var resultado = new DocumentoType(FileType.pdf.ToString());
 
             // Cogemos el trabajador de la base de datos y sacamos sus fichas
-            var data = this.RepositoryFactory.GetAll<Trabajador>().FirstOrDefault(x => x.Empresa.Empresa.Codigo == empresaType.Codigo && x.CodigoTrabajador == trabajadorType.Codigo);
-            if (data != null)
+            var trabajadorEntity = this.RepositoryFactory.GetAll<Trabajador>().FirstOrDefault(x => x.Empresa.Empresa.Codigo == empresaType.Codigo && x.CodigoTrabajador == trabajadorType.Codigo);
+            if (trabajadorEntity != null)
             {
                 try
                 {
-                    var fichaEntity = data.Fichas.FirstOrDefault(x => x.Numero == trabajadorType.Fichas.FirstOrDefault().Numero);
+                    var fichaEntity = trabajadorEntity.Fichas.FirstOrDefault(x => x.Numero == trabajadorType.Fichas.FirstOrDefault().Numero);
 
                     resultado.Error = this.Validate(trabajadorType, certificadoDigitalType, fichaEntity, true, false);
                     if (string.IsNullOrEmpty(resultado.Error))
                     {
-                        var trabajadorDto = data.ProjectedAs<TrabajadorDto>();
+                        var trabajadorDto = trabajadorEntity.ProjectedAs<TrabajadorDto>();
                         var fichaDto = fichaEntity.ProjectedAs<FichaDto>();
                         if (string.IsNullOrEmpty(fichaEntity.DatosContrato.DatosContratoAfiliacion.NumeroRegistroContrato))
                         {
@@ -246,18 +246,18 @@ namespace WcfServiceLaboral
             var resultado = new DocumentoType(FileType.pdf.ToString());
 
             // Cogemos el trabajador de la base de datos y sacamos sus fichas
-            var data = this.RepositoryFactory.GetAll<Trabajador>().FirstOrDefault(x => x.Empresa.Empresa.Codigo == empresaType.Codigo && x.CodigoTrabajador == trabajadorType.Codigo);
-            if (data != null)
+            var trabajadorEntity = this.RepositoryFactory.GetAll<Trabajador>().FirstOrDefault(x => x.Empresa.Empresa.Codigo == empresaType.Codigo && x.CodigoTrabajador == trabajadorType.Codigo);
+            if (trabajadorEntity != null)
             {
                 try
                 {
-                    var fichaEntity = data.Fichas.FirstOrDefault(x => x.Numero == trabajadorType.Fichas.FirstOrDefault().Numero);
+                    var fichaEntity = trabajadorEntity.Fichas.FirstOrDefault(x => x.Numero == trabajadorType.Fichas.FirstOrDefault().Numero);
 
                     resultado.Error = this.Validate(trabajadorType, certificadoDigitalType, fichaEntity, true, false);
                     if (string.IsNullOrEmpty(resultado.Error))
                     {
                         // Construcción del contrato
-                        var contratoDto = this.ContratoTrabajoService.GetDatosContrato(data, fichaEntity);
+                        var contratoDto = this.ContratoTrabajoService.GetDatosContrato(trabajadorEntity, fichaEntity);
                         var modalidadesContrato = EnumExtensions.GetTranslatedValues<ModalidadContratoEnum>(false);
                         modalidadesContrato = this.ContratoTrabajoService.GetModalidadesContrato(contratoDto, modalidadesContrato);
                         this.ContratoTrabajoService.SetModalidadContrato(contratoDto.CodigoContrato, contratoDto, modalidadesContrato);
@@ -341,12 +341,12 @@ namespace WcfServiceLaboral
             var resultado = new DocumentoType(FileType.pdf.ToString());
 
             // Cogemos el trabajador de la base de datos y sacamos sus fichas
-            var data = this.RepositoryFactory.GetAll<Trabajador>().FirstOrDefault(x => x.Empresa.Empresa.Codigo == empresaType.Codigo && x.CodigoTrabajador == trabajadorType.Codigo);
-            if (data != null)
+            var trabajadorEntity = this.RepositoryFactory.GetAll<Trabajador>().FirstOrDefault(x => x.Empresa.Empresa.Codigo == empresaType.Codigo && x.CodigoTrabajador == trabajadorType.Codigo);
+            if (trabajadorEntity != null)
             {
                 try
                 {
-                    var fichaEntity = data.Fichas.FirstOrDefault(x => x.Numero == trabajadorType.Fichas.FirstOrDefault().Numero);
+                    var fichaEntity = trabajadorEntity.Fichas.FirstOrDefault(x => x.Numero == trabajadorType.Fichas.FirstOrDefault().Numero);
 
                     resultado.Error = this.Validate(trabajadorType, certificadoDigitalType, fichaEntity, true, tipo == TipoAltaBajaEnumType.Baja);
                     if (string.IsNullOrEmpty(resultado.Error))
@@ -355,7 +355,7 @@ namespace WcfServiceLaboral
                         var tipoMovimientoAFI = tipo == TipoAltaBajaEnumType.Alta ? TipoMovimientoAfiliacionEnum.Alta : TipoMovimientoAfiliacionEnum.Baja;
                         decimal? diasVacacionesNoDisfrutadas = null;
                         diasVacacionesNoDisfrutadas = this.GetDiasVacacionesNoDisfrutadas(fichaEntity, tipoMovimientoAFI);
-                        var movimiento = this.MovimientoAfiliacionService.CrearMovimientoAfiliacion(data.Id, fichaEntity.Id, tipoMovimientoAFI, null, null, null, null, diasVacacionesNoDisfrutadas);
+                        var movimiento = this.MovimientoAfiliacionService.CrearMovimientoAfiliacion(trabajadorEntity.Id, fichaEntity.Id, tipoMovimientoAFI, null, null, null, null, diasVacacionesNoDisfrutadas);
                         if (movimiento != null)
                         {
                             DATOS respuesta = null;
@@ -412,18 +412,18 @@ namespace WcfServiceLaboral
             var resultado = new DocumentoType(FileType.pdf.ToString());
 
             // Cogemos el trabajador de la base de datos y sacamos sus fichas
-            var data = this.RepositoryFactory.GetAll<Trabajador>().FirstOrDefault(x => x.Empresa.Empresa.Codigo == empresaType.Codigo && x.CodigoTrabajador == trabajadorType.Codigo);
-            if (data != null)
+            var trabajadorEntity = this.RepositoryFactory.GetAll<Trabajador>().FirstOrDefault(x => x.Empresa.Empresa.Codigo == empresaType.Codigo && x.CodigoTrabajador == trabajadorType.Codigo);
+            if (trabajadorEntity != null)
             {
                 try
                 {
-                    var fichaEntity = data.Fichas.FirstOrDefault(x => x.Numero == trabajadorType.Fichas.FirstOrDefault().Numero);
+                    var fichaEntity = trabajadorEntity.Fichas.FirstOrDefault(x => x.Numero == trabajadorType.Fichas.FirstOrDefault().Numero);
 
                     resultado.Error = this.Validate(trabajadorType, certificadoDigitalType, fichaEntity, true, false);
                     if (string.IsNullOrEmpty(resultado.Error))
                     {
                         // Generación del movimiento de afiliación de la variación de datos
-                        var movimiento = this.MovimientoAfiliacionService.CrearMovimientoAfiliacion(data.Id, fichaEntity.Id, TipoMovimientoAfiliacionEnum.VariacionDatos);
+                        var movimiento = this.MovimientoAfiliacionService.CrearMovimientoAfiliacion(trabajadorEntity.Id, fichaEntity.Id, TipoMovimientoAfiliacionEnum.VariacionDatos);
                         if (movimiento != null)
                         {
                             DATOS respuesta = null;
@@ -480,12 +480,12 @@ namespace WcfServiceLaboral
             var resultado = new DocumentoType(FileType.pdf.ToString());
 
             // Cogemos el trabajador de la base de datos y sacamos sus fichas
-            var data = this.RepositoryFactory.GetAll<Trabajador>().FirstOrDefault(x => x.Empresa.Empresa.Codigo == empresaType.Codigo && x.CodigoTrabajador == trabajadorType.Codigo);
-            if (data != null)
+            var trabajadorEntity = this.RepositoryFactory.GetAll<Trabajador>().FirstOrDefault(x => x.Empresa.Empresa.Codigo == empresaType.Codigo && x.CodigoTrabajador == trabajadorType.Codigo);
+            if (trabajadorEntity != null)
             {
                 try
                 {
-                    var fichaEntity = data.Fichas.FirstOrDefault(x => x.Numero == trabajadorType.Fichas.FirstOrDefault().Numero);
+                    var fichaEntity = trabajadorEntity.Fichas.FirstOrDefault(x => x.Numero == trabajadorType.Fichas.FirstOrDefault().Numero);
 
                     resultado.Error = this.Validate(trabajadorType, certificadoDigitalType, fichaEntity, true, true);
                     if (string.IsNullOrEmpty(resultado.Error))
