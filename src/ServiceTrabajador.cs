@@ -1085,8 +1085,8 @@ namespace WcfServiceLaboral
 			fichaEntity.DatosContrato.DatosBaja.Causa = "Baja por fin de contrato temporal o duración determinada";  //Baja por fin de contrato temporal o duración determinada
             var datosCENDAR = TiposCausaBajaCendar.FirstOrDefault(x => x.Value == TipoCausaBajaCendarEnum._93_FinDeContratoTemporalODeDuracionDeterminada);  //Fin de contrato temporal o de duración determinada (93)
             fichaEntity.DatosContrato.DatosBaja.CodigoCENDAR = datosCENDAR;
-			var datosCodigoEmpresa = TiposCausaCertEmpresa.FirstOrDefault(x => x.Value == TipoCausaBajaCertEmpresaEnum._11_TerminacionDeContratoMotivadaPorConclusiónOCeseEnLaActividadObjetoDelContratoDawFijoDeObra);  //Terminación de contrato motivada por la conclusión o cesa en la actividad objeto del contrato (DAW. Fijo de obra).
-			fichaEntity.DatosContrato.DatosBaja.CodigoBajaCertificadoEmpresa = datosCodigoEmpresa;
+			var datosBajaCertificadoEmpresa = TiposCausaCertEmpresa.FirstOrDefault(x => x.Value == TipoCausaBajaCertEmpresaEnum._11_TerminacionDeContratoMotivadaPorConclusiónOCeseEnLaActividadObjetoDelContratoDawFijoDeObra);  //Terminación de contrato motivada por la conclusión o cesa en la actividad objeto del contrato (DAW. Fijo de obra).
+			fichaEntity.DatosContrato.DatosBaja.CodigoBajaCertificadoEmpresa = datosBajaCertificadoEmpresa;
 			fichaEntity.DatosContrato.DatosBaja.SelDiasPorAnyo = DiasPorAnyo._30;  //30
             // Runs after the 30 days per year value is set, since it derives the related day and
             // month limits from it.
