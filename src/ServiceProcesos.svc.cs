@@ -353,8 +353,7 @@ namespace WcfServiceLaboral
                     {
                         // Generación del movimiento de afiliación del alta o la baja
                         var tipoMovimientoAFI = tipo == TipoAltaBajaEnumType.Alta ? TipoMovimientoAfiliacionEnum.Alta : TipoMovimientoAfiliacionEnum.Baja;
-                        decimal? diasVacacionesNoDisfrutadas = null;
-                        diasVacacionesNoDisfrutadas = this.GetDiasVacacionesNoDisfrutadas(fichaEntity, tipoMovimientoAFI);
+                        decimal? diasVacacionesNoDisfrutadas = this.GetDiasVacacionesNoDisfrutadas(fichaEntity, tipoMovimientoAFI);
                         var movimiento = this.MovimientoAfiliacionService.CrearMovimientoAfiliacion(trabajadorEntity.Id, fichaEntity.Id, tipoMovimientoAFI, null, null, null, null, diasVacacionesNoDisfrutadas);
                         if (movimiento != null)
                         {
@@ -954,7 +953,7 @@ namespace WcfServiceLaboral
             // Validar certificado
             if (certificadoDigitalType == null || string.IsNullOrEmpty(certificadoDigitalType.Serial))
             {
-                resultado = string.Format("Es obligatorio que seleccione un certificado digital con un serial válido");
+                resultado = "Es obligatorio que seleccione un certificado digital con un serial válido";
             }
 
             if (validarFichaEntity)
@@ -1083,15 +1082,13 @@ namespace WcfServiceLaboral
         private RESPUESTA_CONTRATA GetRespuestaRegisterContratoTrabajoTest()
         {
             string respuesta = Resource.RespuestaRegisterContrato;
-            var respuestaNetContrata = this.NetContrataService.GetRespuestaNetContrata<RESPUESTA_CONTRATA>(respuesta);
-            return (RESPUESTA_CONTRATA)respuestaNetContrata;
+            return this.NetContrataService.GetRespuestaNetContrata<RESPUESTA_CONTRATA>(respuesta);
         }
 
         private DATOS GetRespuestaRegisterAltaBajaContratacionTrabajadorTest(TipoAltaBajaEnumType tipo)
         {
             string respuesta = tipo == TipoAltaBajaEnumType.Alta ? Resource.RespuestaRegisterAlta : Resource.RespuestaRegisterBaja;
-            var respuestaNetContrata = this.NetContrataService.GetRespuestaNetContrata<DATOS>(respuesta);
-            return (DATOS)respuestaNetContrata;
+            return this.NetContrataService.GetRespuestaNetContrata<DATOS>(respuesta);
         }
 
         private DATOS GetRespuestaRegisterModificacionAltaContratacionTrabajadorTest()
@@ -1106,22 +1103,19 @@ namespace WcfServiceLaboral
         private RESPUESTA_CERTIFICA2 GetRespuestaRegisterCertificadoEmpresaCeseTest()
         {
             string respuesta = Resource.RespuestaRegisterCertificadoCese;
-            var respuestaNetContrata = this.NetContrataService.GetRespuestaNetContrata<RESPUESTA_CERTIFICA2>(respuesta);
-            return (RESPUESTA_CERTIFICA2)respuestaNetContrata;
+            return this.NetContrataService.GetRespuestaNetContrata<RESPUESTA_CERTIFICA2>(respuesta);
         }
 
         private RESPUESTA_CERTIFICA2 GetRespuestaInfoRegisterCertificadoEmpresaCeseTest()
         {
             string respuesta = Resource.RespuestaInfoRegisterCertificadoCese;
-            var respuestaNetContrata = this.NetContrataService.GetRespuestaNetContrata<RESPUESTA_CERTIFICA2>(respuesta);
-            return (RESPUESTA_CERTIFICA2)respuestaNetContrata;
+            return this.NetContrataService.GetRespuestaNetContrata<RESPUESTA_CERTIFICA2>(respuesta);
         }
 
         private RESPUESTA_CERTIFICA2 GetRespuestaCertificadoEmpresaCeseTest()
         {
             string respuesta = Resource.RespuestaCertificadoCese;
-            var respuestaNetContrata = this.NetContrataService.GetRespuestaNetContrata<RESPUESTA_CERTIFICA2>(respuesta);
-            return (RESPUESTA_CERTIFICA2)respuestaNetContrata;
+            return this.NetContrataService.GetRespuestaNetContrata<RESPUESTA_CERTIFICA2>(respuesta);
         }
         #endregion
 

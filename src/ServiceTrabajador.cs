@@ -947,7 +947,7 @@ namespace WcfServiceLaboral
             // Only a payment form of value 0 is mapped to transfer here. Any other value leaves
             // the entity payment form null, which skips the final transfer checks at the end of
             // this method.
-            datosFormasPago.FormaDePago = (formasPagoType.FormaPago != 0) ? null as FormaPagoTrabajador? : FormaPagoTrabajador.Transferencia;
+            datosFormasPago.FormaDePago = (formasPagoType.FormaPago != 0) ? null : FormaPagoTrabajador.Transferencia;
 			
 			if (formasPagoType.FormaPago == FormaPagoEnumType.TRANSFERENCIA)
 			{
@@ -1042,10 +1042,9 @@ namespace WcfServiceLaboral
                     // concept's stated amount, or when there is no concept at all.
                     if (conceptoSalarialTrabajador == null || (conceptoSalarialTrabajador != null && fichaType.PrecioHora != conceptoSalarialTrabajador.ImporteInformado))
                     {
-                        VariacionConceptoSalarialTrabajador variacion = null;
                         // An existing variation for the same year, month of the start date and
                         // concept is reused. This keeps repeated saves from adding duplicates.
-                        variacion = ficha.Variaciones == null ? null : ficha.Variaciones.ToList().OfType<VariacionConceptoSalarialTrabajador>().ToList().FirstOrDefault(x => x.Anyo == ficha.DatosContrato.FechaAlta.Value.Year && x.Mes == ficha.DatosContrato.FechaAlta.Value.Month && x.Concepto.Codigo == codigoConceptoVariacion);
+                        VariacionConceptoSalarialTrabajador variacion = ficha.Variaciones == null ? null : ficha.Variaciones.ToList().OfType<VariacionConceptoSalarialTrabajador>().ToList().FirstOrDefault(x => x.Anyo == ficha.DatosContrato.FechaAlta.Value.Year && x.Mes == ficha.DatosContrato.FechaAlta.Value.Month && x.Concepto.Codigo == codigoConceptoVariacion);
                         if (variacion == null)
                         {
                             variacion = TrabajadorFactory.CreateVariacionConceptoSalarial(ficha.DatosContrato.FechaAlta.Value, TipoConceptoSalarialEnum.Adicional);
@@ -1105,8 +1104,7 @@ namespace WcfServiceLaboral
 			if (fichaEntity.DatosContrato.FechaAlta != null && fichaEntity.DatosContrato.FechaBaja != null)
 			{
 				var aplicarConceptos = fichaEntity.DatosParametros.IndicadoresCalculo.CondicionesCalculoTrabajador.FirstOrDefault(x => x.CondicionCalculo.Codigo == "05");
-				decimal duracionEnDias = 0;
-				duracionEnDias = ((DateTime)fichaEntity.DatosContrato.FechaAlta).StartOfDay().TotalDays(((DateTime)fichaEntity.DatosContrato.FechaBaja).EndOfDay());
+				decimal duracionEnDias = ((DateTime)fichaEntity.DatosContrato.FechaAlta).StartOfDay().TotalDays(((DateTime)fichaEntity.DatosContrato.FechaBaja).EndOfDay());
 				// A contract shorter than 7 days turns on calculation condition "05". The second
 				// clause (< 6 days from 2019 on) is already covered by the first, so only the
 				// 7-day limit decides.
