@@ -55,7 +55,7 @@ namespace WcfServiceLaboral
         /// </summary>
         public DocumentoType CalculateNomina(EmpresaType empresa, TrabajadorType trabajador, DateTime fechaInicio, DateTime fechaFin)
         {
-            DocumentoType documento = new DocumentoType("pdf");
+            DocumentoType documento = new DocumentoType(FileType.pdf.ToString());
             // Only the first worker matching both the company code and the worker code is used; a
             // missing worker throws instead of returning a DocumentoType with Error set.
             var trabajadorEnt = RepositoryFactory.GetAll<Ralrolio.Evolution.Laboral.Domain.Entities.Trabajadores.Trabajador>().FirstOrDefault(x => x.Empresa.Empresa.Codigo == empresa.Codigo && x.CodigoTrabajador == trabajador.Codigo);
@@ -98,7 +98,7 @@ namespace WcfServiceLaboral
         /// </summary>
         public DocumentoType GetNomina(EmpresaType empresa, TrabajadorType trabajador, DateTime fechaInicio, DateTime fechaFin)
         {
-            DocumentoType documento = new DocumentoType("pdf");
+            DocumentoType documento = new DocumentoType(FileType.pdf.ToString());
             var trabajadorEnt = RepositoryFactory.GetAll<Ralrolio.Evolution.Laboral.Domain.Entities.Trabajadores.Trabajador>().FirstOrDefault(x => x.Empresa.Empresa.Codigo == empresa.Codigo && x.CodigoTrabajador == trabajador.Codigo);
             if (trabajadorEnt != null)
             {

@@ -944,10 +944,10 @@ namespace WcfServiceLaboral
 			var datosParametros = ficha.DatosParametros;
 			var centro = ficha.DatosIdentificacion.CentroTrabajo;
 			var datosFormasPago = datosParametros.FormasPago;
-            // Only a payment form of value 0 is mapped to transfer here. Any other value leaves
+            // Only the transfer payment form is mapped here. Any other value leaves
             // the entity payment form null, which skips the final transfer checks at the end of
             // this method.
-            datosFormasPago.FormaDePago = (formasPagoType.FormaPago != 0) ? null : FormaPagoTrabajador.Transferencia;
+            datosFormasPago.FormaDePago = (formasPagoType.FormaPago != FormaPagoEnumType.TRANSFERENCIA) ? null : FormaPagoTrabajador.Transferencia;
 			
 			if (formasPagoType.FormaPago == FormaPagoEnumType.TRANSFERENCIA)
 			{
