@@ -1053,7 +1053,7 @@ namespace WcfServiceLaboral
 
         #endregion
 
-        #region Servcios de prueba
+        #region Servicios de prueba
 
         /// <summary>
         /// Método de prueba

@@ -120,7 +120,7 @@ namespace Ralrolio.Evolution.Laboral.Application.Services.Interfaces.NetContrata
 namespace Ralrolio.Evolution.Application.Services.Interfaces
 {
     /// <summary>Declared only: nothing resolves it (the property that would is never read).</summary>
-    public interface ICertificadoDigitalService : Ralrolio.Core.Infraestructure.CrossCutting.Scope.IRepositoryFactoryConsumer
+    public interface ICertificadoDigitalService : IRepositoryFactoryConsumer
     {
     }
 }
