@@ -2,7 +2,7 @@
 // computes from the worker's fiche: the days of the period inside the contract, the salary
 // concepts (reduced when part time) prorated by days out of 30, hourly-price variations times
 // the presence hours of the days worked, the worker's Social Security contributions and IRPF
-// withholding; it stores the payslip as a Nomina entity so that the other jobs find it.
+// withholding; it stores the payslip as a Nomina entity so that the other operations find it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
